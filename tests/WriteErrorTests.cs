@@ -11,21 +11,22 @@ namespace XLApi.Tests
     {
         class FailingWriteBackend : SimulatedDeviceBackend, IDeviceBackend
         {
-            public XlStatus Status;
+            readonly XlStatus status;
 
-            public FailingWriteBackend(IEnumerable<DeviceInfo> devices) : base(devices)
+            public FailingWriteBackend(XlStatus status, IEnumerable<DeviceInfo> devices) : base(devices)
             {
+                this.status = status;
             }
 
             public new void WriteGpbModel(Guid deviceUid, byte[] data)
             {
-                throw new XlException(Status, "device said no");
+                throw new XlException(status, "device said no");
             }
         }
 
         static Exception Write(XlStatus status, ConnectionType connection, bool select = true)
         {
-            var backend = new FailingWriteBackend(new[] { new DeviceInfo { Id = Guid.NewGuid(), Type = 3, SerialNumber = 1, ConnectionType = connection } }) { Status = status };
+            var backend = new FailingWriteBackend(status, new[] { new DeviceInfo { Id = Guid.NewGuid(), Type = 3, SerialNumber = 1, ConnectionType = connection } });
             var service = new PrototypeXlApiService(backend, new PluginApiService(new[]
             {
                 new HwTypeDefinition { Name = "VN5640", HWType = 3, Variants = { new HwVariant { DefaultConfig = new Config() } } }
