@@ -214,7 +214,7 @@ namespace Vector.HardwareConfigurator.XLApi
             // True when an Ethernet-only device will be written a configuration with no enabled
             // Ethernet uplink, so losing the connection afterwards is expected. Computed before
             // the merge below, which can change the uplinks.
-            var isEthernetActive = isEthernetOnly && gpbConfiguration != null && !gpbConfiguration.Host.Uplink.Any(up => up.Type == UplinkType.Ethernet && up.AdminMode);
+            var isEthernetActive = isEthernetOnly && gpbConfiguration != null && gpbConfiguration.Host?.Uplink.Any(up => up.Type == UplinkType.Ethernet && up.AdminMode) != true;
 
             // we want only to keep the bus configuration, all the other configurations will be read from the device
             var defaultConfig = pluginApiService.GetHWVariants(hwType.ToString()).First().DefaultConfig;
@@ -226,7 +226,7 @@ namespace Vector.HardwareConfigurator.XLApi
                 {
                     // Falls back to the default config when the current one cannot be read, so the
                     // kept settings are defaults.
-                    currentConfig = ReadGpbConfiguration();
+                    currentConfig = Config.Parser.ParseFrom(backend.GetGpbModel(info.Id));
                 }
                 catch (Exception)
                 {
@@ -245,8 +245,11 @@ namespace Vector.HardwareConfigurator.XLApi
                     if (nextUplink != null && currentUplink != null)
                     {
                         //keep IP settings from currently configured device - 'nextConfig' contains the default IP settings
+                        nextUplink.Ethernet.Ipv4Config.Clear();
                         nextUplink.Ethernet.Ipv4Config.Add(currentUplink.Ethernet.Ipv4Config);
+                        nextUplink.Ethernet.Service.Clear();
                         nextUplink.Ethernet.Service.Add(currentUplink.Ethernet.Service);
+                        nextUplink.Ethernet.ServiceExtended.Clear();
                         nextUplink.Ethernet.ServiceExtended.Add(currentUplink.Ethernet.ServiceExtended);
                     }
                     // VN5620 doesn't have an uplink in the default config
@@ -426,9 +429,10 @@ namespace Vector.HardwareConfigurator.XLApi
 
         public void TwinklePorts(XL_DEVICE device)
         {
-            // The return value is ignored, so an unknown serial number twinkles ports on the
-            // previously selected device.
-            SetHwTypeAndIndex(device.SerialNumber);
+            if (!SetHwTypeAndIndex(device.SerialNumber))
+            {
+                throw new DeviceNotFoundException("Could not twinkle ports. Device not found.");
+            }
             
             // Ports are identified one by one, up to a fixed number of ports.
             const int MAX_IDENTIFIABLE_PORTS = 30;

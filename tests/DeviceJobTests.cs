@@ -119,8 +119,8 @@ namespace XLApi.Tests
             Assert.Equal(5, written.Ieee1588.Domain);
             Assert.True(written.Monitor.Enabled);
             var ethernet = Assert.Single(written.Host.Uplink).Ethernet;
-            Assert.Contains(new Ipv4Config { Address = "device-ip" }, ethernet.Ipv4Config);
-            Assert.Contains(new Service { Name = "device-service" }, ethernet.Service);
+            Assert.Equal(new[] { new Ipv4Config { Address = "device-ip" } }, ethernet.Ipv4Config);
+            Assert.Equal(new[] { new Service { Name = "device-service" } }, ethernet.Service);
         }
 
         [Fact]
@@ -131,6 +131,10 @@ namespace XLApi.Tests
             service.WriteGpbConfiguration(new Config { Host = new Host() });
 
             Assert.Equal(EthernetUplink(false, "device-ip"), Assert.Single(service.ReadGpbConfiguration().Host.Uplink));
+
+            service.SetHwTypeAndIndex(1001);
+            service.WriteGpbConfiguration(new Config { Host = new Host() }, VN5620);
+            Assert.Equal(EthernetUplink(false, "device-ip"), Assert.Single(service.ReadGpbConfiguration(1002).Host.Uplink));
         }
 
         [Fact]
