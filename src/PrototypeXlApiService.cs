@@ -96,8 +96,7 @@ namespace Vector.HardwareConfigurator.XLApi
 
         public List<Tuple<XL_DEVICE, bool>> GetAllV3DevicesSameType(HW_TYPE type)
         {
-            var devs = GetAllV3CapableDevices().Where(d => d.Item1.HwType == type);
-            return devs.ToList();
+            return GetAllV3CapableDevices().Where(d => d.Item1.HwType == type).ToList();
         }
 
         public HW_TYPE ToHwTypeNum(string value)
@@ -148,8 +147,7 @@ namespace Vector.HardwareConfigurator.XLApi
             }
             var buffer = backend.GetGpbModel(guid.Value);
             // An empty buffer parses to an empty Config rather than failing.
-            var config = Config.Parser.ParseFrom(buffer);
-            return config;
+            return Config.Parser.ParseFrom(buffer);
         }
 
         public Config ReadGpbConfiguration(int serialNumber)
@@ -164,9 +162,7 @@ namespace Vector.HardwareConfigurator.XLApi
             }
 
             var buffer = backend.GetGpbModel(device.Id);
-            var config = Config.Parser.ParseFrom(buffer);
-
-            return config;
+            return Config.Parser.ParseFrom(buffer);
         }
 
         public byte[] ReadGpbConfigurationAsBuffer()
@@ -244,7 +240,7 @@ namespace Vector.HardwareConfigurator.XLApi
                     var currentUplink = currentConfig.Host.Uplink.FirstOrDefault(u => u.Type == UplinkType.Ethernet);
                     if (nextUplink != null && currentUplink != null)
                     {
-                        //keep IP settings from currently configured device - 'nextConfig' contains the default IP settings
+                        //keep IP settings from currently configured device - 'gpbConfiguration' contains the default IP settings
                         nextUplink.Ethernet.Ipv4Config.Clear();
                         nextUplink.Ethernet.Ipv4Config.Add(currentUplink.Ethernet.Ipv4Config);
                         nextUplink.Ethernet.Service.Clear();
